@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Zenranix.Modeler.UIFramework;
 
 namespace Zenranix.RALMETIX
 {

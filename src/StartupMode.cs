@@ -8,7 +8,8 @@ namespace Zenranix.RALMETIX
         Development,
         Test,
         Acceptance,
-        Production
+        Production,
+        Console
     }
 
 }

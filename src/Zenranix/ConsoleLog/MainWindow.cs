@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms.Integration;
 using Eto.Drawing;
 using Eto.Forms;
-using Zenranix.Modeler.RALMETIXConnector;
+using Zenranix.RALMETIX;
 using Zenranix.Modeler.RALMETIXGui;
 using Zenranix.Modeler.Utility;
 using Zenranix.Modeler.Utility.Logging;
@@ -21,7 +21,7 @@ namespace Zenranix.ConsoleLog
     internal class MainWindow : Eto.Forms.Form, IRuntimeControlContext
     {
         private IRuntimeController runtimeController;
-        private Zenranix.Modeler.RALMETIXConnector.RALMETIXClient client;
+        private Zenranix.RALMETIX.RALMETIXClient client;
         private bool showBrowseBuiltInDatabaseButton;
 
         private Panel runtimeControlPanel;
@@ -143,7 +143,7 @@ namespace Zenranix.ConsoleLog
         {
             // Ping waits up to 5000 ms; when it fails the controller is never connected, and the
             // status stays "Disconnected".
-            client = new RALMETIXClient(url, SecureStringUtil.ToSecureString("1"));
+            client = new RALMETIXClient(url, "1");
 
             var isRunning = client.Ping(5000);
             if (!isRunning)
@@ -174,7 +174,7 @@ namespace Zenranix.ConsoleLog
             SetStatusText(statusText);
             // Both the success and the failure path reset the status, so the progress indicator
             // never stays visible after the action ends.
-            BackgroundUtil.Do(action, ResetStatusText,
+            Background.Do(action, ResetStatusText,
                 e =>
                 {
                     ResetStatusText();

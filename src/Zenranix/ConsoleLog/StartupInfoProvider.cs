@@ -1,5 +1,5 @@
 using System.IO;
-using Zenranix.Modeler.RALMETIXConnector;
+using Zenranix.RALMETIX;
 using Zenranix.Modeler.Utility;
 using Zenranix.Modeler.Utility.Logging;
 using Newtonsoft.Json;
