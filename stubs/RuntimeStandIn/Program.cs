@@ -48,7 +48,9 @@ namespace RuntimeStandIn
 					Answer(context.Response, 200, runtime.Execute((string)request["action"], (JObject)request["params"] ?? new JObject()));
 				}
 			}
-			listener.Close();
+			// Connections that are still open must not keep the process alive.
+			listener.Abort();
+			Environment.Exit(0);
 			return 0;
 		}
 

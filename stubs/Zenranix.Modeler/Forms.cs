@@ -142,12 +142,20 @@ namespace Zenranix.Modeler.Utility.Forms
 			return grid.SelectedRows.Cast<DataGridViewRow>().OrderBy(r => r.Index).Select(r => (T)r.Tag).ToList();
 		}
 
+		/// <summary>
+		/// Rows are rebuilt only when the source changed, so a refresh from within a selection
+		/// change leaves the grid that raised it alone.
+		/// </summary>
 		internal void Refresh()
 		{
+			var items = rows().ToList();
+			if (items.SequenceEqual(grid.Rows.Cast<DataGridViewRow>().Select(r => (T)r.Tag)))
+				return;
 			refreshing = true;
 			var selected = Selection();
+			grid.ClearSelection();
 			grid.Rows.Clear();
-			foreach (T item in rows())
+			foreach (T item in items)
 			{
 				int i = grid.Rows.Add(config.Columns.Select(c => (object)c.Item3(item)).ToArray());
 				grid.Rows[i].Tag = item;
