@@ -45,11 +45,6 @@ namespace Zenranix.RALMETIX.Tests
 			return form;
 		}
 
-		static List<string> Messages(DataGridView grid)
-		{
-			return grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[4].Value).ToList();
-		}
-
 		[Fact]
 		public void LoggingControlColoursLinesByLevelAndKeepsItsRowCap()
 		{
@@ -61,8 +56,8 @@ namespace Zenranix.RALMETIX.Tests
 					logging.AppendLogLine(new LogLine { Level = (LogLevel)(i % 6), Node = "Core", Message = "line " + i + "\nmore", TimeStamp = DateTime.Now });
 				var grid = StandInRuntime.Find<DataGridView>(logging);
 
-				Assert.True(StandInRuntime.Wait(() => grid.RowCount == 1001 && Messages(grid).Last() == "line 1004 (...)"));
-				Assert.Equal("line 4 (...)", Messages(grid)[0]);
+				Assert.True(StandInRuntime.Wait(() => grid.RowCount == 1001 && Messages(grid, 4).Last() == "line 1004 (...)"));
+				Assert.Equal("line 4 (...)", Messages(grid, 4)[0]);
 				Assert.Equal(Color.Red, grid.Rows[0].DefaultCellStyle.ForeColor);
 				Assert.Equal(Color.DarkOrange, grid.Rows[5].DefaultCellStyle.ForeColor);
 				Assert.Equal(Color.White, grid.Rows[7].DefaultCellStyle.ForeColor);
@@ -87,18 +82,19 @@ namespace Zenranix.RALMETIX.Tests
 			timer.Tick += (s, e) =>
 			{
 				timer.Stop();
-				var form = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Runtime threads");
-				var threads = StandInRuntime.Find<DataGridView>(form);
-				var stack = form.Controls[0].Controls[1].Controls[0].Controls.OfType<DataGridView>().Single();
-				seen.Add(string.Join(",", Messages(threads, 0)));
-				StandInRuntime.Find<CheckBox>(form).Checked = true;
-				seen.Add(string.Join(",", Messages(threads, 0)));
-				threads.ClearSelection();
-				threads.Rows[1].Selected = true;
-				seen.Add(string.Join(",", Messages(stack, 0)));
-				threads.Rows[0].Selected = true;
-				seen.Add(string.Join(",", Messages(stack, 0)));
-				form.Close();
+				CloseWhenDone("Runtime threads", form =>
+				{
+					var threads = StandInRuntime.Find<DataGridView>(form);
+					var stack = form.Controls[0].Controls[1].Controls[0].Controls.OfType<DataGridView>().Single();
+					seen.Add(string.Join(",", Messages(threads, 0)));
+					StandInRuntime.Find<CheckBox>(form).Checked = true;
+					seen.Add(string.Join(",", Messages(threads, 0)));
+					threads.ClearSelection();
+					threads.Rows[1].Selected = true;
+					seen.Add(string.Join(",", Messages(stack, 0)));
+					threads.Rows[0].Selected = true;
+					seen.Add(string.Join(",", Messages(stack, 0)));
+				});
 			};
 			timer.Start();
 			FormSpecUtil.ShowDialog(new RuntimeThreadsForm(feedback));
@@ -106,9 +102,9 @@ namespace Zenranix.RALMETIX.Tests
 			Assert.Equal(new[] { "main,idle", "main,worker,idle", "java.lang.Object.wait(Native Method),B.run", "" }, seen);
 		}
 
-		static IEnumerable<string> Messages(DataGridView grid, int column)
+		static List<string> Messages(DataGridView grid, int column)
 		{
-			return grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[column].Value);
+			return grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[column].Value).ToList();
 		}
 
 		[Fact]
@@ -160,11 +156,52 @@ namespace Zenranix.RALMETIX.Tests
 					Assert.True(group.Visible);
 					Assert.Equal(collapsed + 375, dialog.Height);
 					Assert.Equal("CREATE TABLE sales$customer (name)", StandInRuntime.Find<RALMETIXTextBox>(dialog).Lines[0]);
+					string file = Path.Combine(runtime.BasePath, "saved.sql");
+					var timer = new Timer { Interval = 300 };
+					timer.Tick += (s, e) =>
+					{
+						timer.Stop();
+						CloseWhenDone("Save DDL Commands", fileDialog =>
+						{
+							All(fileDialog).OfType<ComboBox>().Single(c => c.Text == "ddl_commands.sql").Text = file;
+							All(fileDialog).OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+						});
+					};
+					timer.Start();
+					StandInRuntime.Find<Button>(dialog, "btnSaveToFile").PerformClick();
+					Assert.Equal("CREATE TABLE sales$customer (name)", File.ReadAllLines(file)[0]);
 					details.PerformClick();
 					Assert.False(group.Visible);
 					Assert.Equal(collapsed, dialog.Height);
+
 				}
 			}
+		}
+
+		/// <summary>
+		/// Runs the check on the open modal dialog with this title, which is closed afterwards
+		/// even when the check fails, so that the test cannot hang.
+		/// </summary>
+		static void CloseWhenDone(string title, Action<Form> check)
+		{
+			var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title);
+			try
+			{
+				check(form);
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				if (form != null && !form.IsDisposed)
+					form.Close();
+			}
+		}
+
+		static IEnumerable<Control> All(Control c)
+		{
+			return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 		}
 
 		[Fact]
@@ -197,13 +234,13 @@ namespace Zenranix.RALMETIX.Tests
 
 					bool done = false;
 					runtimeControl.PerformStartup(runtime.StartupInfo(), () => done = true);
-					Assert.True(StandInRuntime.Wait(() => done && Messages(grid).Contains("Runtime started in mode D with database default")));
+					Assert.True(StandInRuntime.Wait(() => done && Messages(grid, 4).Contains("Runtime started in mode D with database default")));
 					int rows = grid.RowCount;
 					context.Launch();
 					Assert.Equal(rows + 1, grid.RowCount);
 					Assert.Null(grid.Rows[rows].Tag);
 					items["btnBrowseBuiltInDatabase"].PerformClick();
-					Assert.True(StandInRuntime.Wait(() => Messages(grid).Contains("Database manager opened for database default")));
+					Assert.True(StandInRuntime.Wait(() => Messages(grid, 4).Contains("Database manager opened for database default")));
 				}
 			}
 		}
