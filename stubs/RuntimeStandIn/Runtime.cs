@@ -79,7 +79,7 @@ namespace RuntimeStandIn
 					case "start":
 						return Start();
 					case "get_ddl_commands":
-						var commands = DdlCommands();
+						var commands = DdlCommands(LoadModel(), LoadDatabase());
 						return Answer(0, "", new JObject { ["count"] = commands.Count, ["ddl_commands"] = new JArray(commands) });
 					case "execute_ddl_commands":
 						return ExecuteDdlCommands();
@@ -199,10 +199,11 @@ namespace RuntimeStandIn
 				return Refuse(10, "No valid license key file.");
 			}
 			var constants = configuration["MicroflowConstants"] as JObject ?? new JObject();
-			string missing = LoadModel().Constants.FirstOrDefault(c => string.IsNullOrEmpty((string)constants[c]));
+			var model = LoadModel();
+			string missing = model.Constants.FirstOrDefault(c => string.IsNullOrEmpty((string)constants[c]));
 			if (missing != null)
 				return Refuse(4, "Constant " + missing + " has no value.");
-			int count = DdlCommands().Count;
+			int count = DdlCommands(model, LoadDatabase()).Count;
 			if (count > 0)
 			{
 				Log("Core", Level.WARNING, "The database structure does not match the domain model: " + count + " commands needed");
@@ -250,11 +251,10 @@ namespace RuntimeStandIn
 				: new Dictionary<string, List<string>>();
 		}
 
-		List<string> DdlCommands()
+		static List<string> DdlCommands(Model model, Dictionary<string, List<string>> database)
 		{
-			var database = LoadDatabase();
 			var commands = new List<string>();
-			foreach (var entity in LoadModel().Entities)
+			foreach (var entity in model.Entities)
 			{
 				string table = entity.Key.ToLowerInvariant().Replace('.', '$');
 				var columns = entity.Value.Select(a => a.ToLowerInvariant());
@@ -270,7 +270,7 @@ namespace RuntimeStandIn
 		JObject ExecuteDdlCommands()
 		{
 			var database = LoadDatabase();
-			foreach (string command in DdlCommands())
+			foreach (string command in DdlCommands(LoadModel(), database))
 			{
 				var create = Regex.Match(command, @"^CREATE TABLE (\S+) \((.*)\)$");
 				var alter = Regex.Match(command, @"^ALTER TABLE (\S+) ADD COLUMN (\S+)$");
@@ -280,8 +280,9 @@ namespace RuntimeStandIn
 					database[alter.Groups[1].Value].Add(alter.Groups[2].Value);
 				Log("ConnectionBus", Level.INFO, "Executed: " + command);
 			}
-			Directory.CreateDirectory(Path.GetDirectoryName(DatabasePath()));
-			File.WriteAllText(DatabasePath(), JsonConvert.SerializeObject(database, Formatting.Indented));
+			string path = DatabasePath();
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, JsonConvert.SerializeObject(database, Formatting.Indented));
 			return Answer(0);
 		}
 	}

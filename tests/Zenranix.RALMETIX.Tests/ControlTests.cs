@@ -163,8 +163,8 @@ namespace Zenranix.RALMETIX.Tests
 						timer.Stop();
 						CloseWhenDone("Save DDL Commands", fileDialog =>
 						{
-							All(fileDialog).OfType<ComboBox>().Single(c => c.Text == "ddl_commands.sql").Text = file;
-							All(fileDialog).OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+							StandInRuntime.All(fileDialog).OfType<ComboBox>().Single(c => c.Text == "ddl_commands.sql").Text = file;
+							StandInRuntime.All(fileDialog).OfType<Button>().Single(b => b.Text == "Save").PerformClick();
 						});
 					};
 					timer.Start();
@@ -197,11 +197,6 @@ namespace Zenranix.RALMETIX.Tests
 				if (form != null && !form.IsDisposed)
 					form.Close();
 			}
-		}
-
-		static IEnumerable<Control> All(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -79,8 +80,12 @@ namespace Zenranix.RALMETIX.Tests
 
 		public static T Find<T>(Control parent, string name = null) where T : Control
 		{
-			return parent.Controls.OfType<T>().FirstOrDefault(c => name == null || c.Name == name)
-				?? parent.Controls.Cast<Control>().Select(c => Find<T>(c, name)).FirstOrDefault(c => c != null);
+			return All(parent).OfType<T>().FirstOrDefault(c => name == null || c.Name == name);
+		}
+
+		public static IEnumerable<Control> All(Control parent)
+		{
+			return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 		}
 	}
 }
