@@ -26,21 +26,24 @@ namespace Zenranix.RALMETIX
 			DisEnableControls();
 		}
 
-		public void Connect()
+		public void Connect(Action onConnected = null)
 		{
 			using (ConnectForm c = new ConnectForm()) {
 				if (c.ShowDialog() == DialogResult.OK) {
-					ConnectTo(c.AdminServerUrl, c.Password);
+					ConnectTo(c.AdminServerUrl, c.Password, onConnected);
 				}
 			}
 		}
 
-		public void ConnectTo(string baseUri, string password)
+		public void ConnectTo(string baseUri, string password, Action onConnected = null)
 		{
 			// Cleared before the connect attempt, so a failed ping leaves no client attached from
 			// an earlier connection.
 			client = null;
-			console.StartAction("Connecting to " + baseUri + "...", () => ConnectToSync(baseUri, password), null);
+			console.StartAction("Connecting to " + baseUri + "...", () => ConnectToSync(baseUri, password), () => {
+				if (client != null && onConnected != null)
+					onConnected();
+			});
 		}
 
 		void ConnectToSync(string baseUri, string password)
@@ -76,10 +79,12 @@ namespace Zenranix.RALMETIX
 
 		void btnPerformStartup_Click(object sender, EventArgs e)
 		{
+			console.StartServer();
 		}
 
 		void btnUberstartup_Click(object sender, EventArgs e)
 		{
+			Connect(console.StartServer);
 		}
 
 		internal void ConnectInitStart(string url, string runtimePath, int runtimePort, string runtimeListenAddresses, string basePath, StartupMode mode)

@@ -204,8 +204,8 @@ namespace Zenranix.Modeler.Utility.Forms
 
 		public IGroup AddGroupBox(string caption)
 		{
-			var groupPanel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
 			var box = new GroupBox { Text = caption, AutoSize = true, Padding = new Padding(6) };
+			var groupPanel = new FlowLayoutPanel { Location = box.DisplayRectangle.Location, AutoSize = true };
 			box.Controls.Add(groupPanel);
 			panel.Controls.Add(box);
 			return new Group(groupPanel, form, refreshers);

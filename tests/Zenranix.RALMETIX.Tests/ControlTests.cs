@@ -29,7 +29,7 @@ namespace Zenranix.RALMETIX.Tests
 			public bool ShowBrowseBuiltInDatabaseButton() { return ShowBrowse; }
 			public bool CanStartServer() { return CanStart; }
 			public void StartServer() { Started++; }
-			public void StartAction(string message, Action action, Action onFinish) { action(); }
+			public void StartAction(string message, Action action, Action onFinish) { action(); onFinish(); }
 			public string GetDdlCommandsLogDir() { return null; }
 			public bool SupportsAdvancedActions() { return false; }
 			public bool CanStopServer() { return false; }
@@ -241,7 +241,7 @@ namespace Zenranix.RALMETIX.Tests
 		}
 
 		[Fact]
-		public void ServerControlAttachesTheRuntimeControlOnlyWhenTheRuntimeAnswers()
+		public void ServerControlAttachesTheRuntimeControlAndStartsTheRuntimeOnlyWhenTheRuntimeAnswers()
 		{
 			using (var runtime = new StandInRuntime())
 			{
@@ -254,10 +254,28 @@ namespace Zenranix.RALMETIX.Tests
 				{
 					runtimeControl.Init(context, ControllerTests.Controller(new ControllerTests.AnsweringHandler(true)));
 					serverControl.Init(context, runtimeControl);
-					var performStartup = StandInRuntime.Find<ToolStrip>(serverControl).Items["btnPerformStartup"];
+					var items = StandInRuntime.Find<ToolStrip>(serverControl).Items;
+					var performStartup = items["btnPerformStartup"];
+					Action<string> connectStart = password =>
+					{
+						var timer = new Timer { Interval = 100 };
+						timer.Tick += (s, e) =>
+						{
+							timer.Stop();
+							var form = Application.OpenForms.OfType<ConnectForm>().Single();
+							StandInRuntime.All(form).OfType<TextBox>().First().Text = runtime.Client.BaseUrl;
+							StandInRuntime.All(form).OfType<TextBox>().Last().Text = password;
+							form.AcceptButton.PerformClick();
+						};
+						timer.Start();
+						items["btnUberstartup"].PerformClick();
+					};
+
+					connectStart("wrong");
+					Assert.Equal(0, context.Started);
 
 					serverControl.ConnectTo(runtime.Client.BaseUrl, "wrong");
-					Assert.Equal(new[] { "Unable to connect to " + runtime.Client.BaseUrl }, errors);
+					Assert.Equal(Enumerable.Repeat("Unable to connect to " + runtime.Client.BaseUrl, 2), errors);
 					Assert.False(runtimeControl.IsAttached);
 					Assert.False(performStartup.Enabled);
 
@@ -265,6 +283,11 @@ namespace Zenranix.RALMETIX.Tests
 					Assert.True(runtimeControl.IsAttached);
 					Assert.True(performStartup.Enabled);
 					Assert.Equal(runtime.Client.BaseUrl, serverControl.Client.BaseUrl);
+					Assert.Equal(0, context.Started);
+					performStartup.PerformClick();
+					Assert.Equal(1, context.Started);
+					connectStart(StandInRuntime.Password);
+					Assert.Equal(2, context.Started);
 				}
 			}
 		}
