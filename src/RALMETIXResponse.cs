@@ -7,7 +7,7 @@ namespace Zenranix.RALMETIX
     {         
 		/// <summary>
 		/// "result" must be present and numeric or the cast throws. Missing text fields become "".
-		/// A missing "feedback" stays null.
+		/// A missing or null "feedback" stays null.
 		/// </summary>
 		public RALMETIXResponse(string requestActionName, JObject jsonObj)
         {
@@ -16,7 +16,7 @@ namespace Zenranix.RALMETIX
 			Message = (string)jsonObj["message"] ?? "";
 			Cause = (string)jsonObj["cause"] ?? "";
 			StackTrace = (string)jsonObj["stacktrace"] ?? "";
-			Feedback = (JObject) jsonObj["feedback"];
+			Feedback = jsonObj["feedback"]?.Type == JTokenType.Null ? null : (JObject) jsonObj["feedback"];
 		}
 		
 		public string RequestActionName { get; private set; }

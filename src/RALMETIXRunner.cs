@@ -177,8 +177,9 @@ namespace Zenranix.RALMETIX
 				bool isRunning = IsProcessRunning(_javaProcess);
 				if (!isRunning)
 				{
-					// lastExitCode is set by the Exited handler. If that handler has not run yet,
-					// the previous run's code or -1 is used here.
+					// Read here too, because the Exited handler that stores lastExitCode may not have
+					// run yet.
+					try { lastExitCode = _javaProcess.ExitCode; } catch {}
 					switch (lastExitCode)
 					{
 						case EXIT_CODE_ADMIN_PORT_IN_USE:

@@ -96,12 +96,12 @@ namespace Zenranix.RALMETIX
                 // only when shown.
                 this.grpCommands.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 
-                int screenHeight = Screen.GetWorkingArea(this).Height;
-                if (this.Top + this.Height > screenHeight)
+                int screenBottom = Screen.GetWorkingArea(this).Bottom;
+                if (this.Top + this.Height > screenBottom)
                 {
                     // Moves the form up by its overflow, e.g. top 700 and height 475 on a 1040
                     // working area moves it up 135.
-                    this.Top -= (this.Top + this.Height - screenHeight);
+                    this.Top -= (this.Top + this.Height - screenBottom);
                 }
 
             }

@@ -81,7 +81,15 @@ namespace Zenranix.RALMETIX
 			subscriberListener.BeginAcceptTcpClient(HandleConnection, subscriberListener);
 			int port = ((IPEndPoint)subscriberListener.LocalEndpoint).Port;
 
-			client.CreateTcpJsonLogSubscriber(subscriberName, autoSubscribeLevel, "127.0.0.1", port);
+			try
+			{
+				client.CreateTcpJsonLogSubscriber(subscriberName, autoSubscribeLevel, "127.0.0.1", port);
+			}
+			catch
+			{
+				subscriberListener.Stop();
+				throw;
+			}
 		}
 		
 		public void Unsubscribe()
@@ -120,7 +128,7 @@ namespace Zenranix.RALMETIX
 					StreamLog(subscriberClient.GetStream());
 				}
 			}
-			catch (IOException)
+			catch (Exception)
 			{
 			}
 			finally

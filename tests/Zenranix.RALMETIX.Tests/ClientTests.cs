@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -22,6 +23,20 @@ namespace Zenranix.RALMETIX.Tests
 				Assert.False(new RALMETIXClient(runtime.Client.BaseUrl, "wrong").Ping(2000));
 			}
 			Assert.False(new RALMETIXClient("http://127.0.0.1:" + StandInRuntime.FreePort(), "secret").Ping(2000));
+
+			string url = "http://127.0.0.1:" + StandInRuntime.FreePort() + "/";
+			using (var server = new HttpListener { Prefixes = { url } })
+			{
+				server.Start();
+				server.BeginGetContext(result =>
+				{
+					var response = server.EndGetContext(result).Response;
+					byte[] body = Encoding.UTF8.GetBytes("{\"result\": 0, \"feedback\": null}");
+					response.OutputStream.Write(body, 0, body.Length);
+					response.Close();
+				}, null);
+				Assert.True(new RALMETIXClient(url, "secret").Ping(2000));
+			}
 		}
 
 		[Fact]
