@@ -45,8 +45,7 @@ namespace Zenranix.RALMETIX
             // Expanded height starts at the collapsed height plus 375 and later remembers the
             // user's last expanded size.
             this.expandedHeight = this.Height + INITIAL_EXPAND;
-            int width = this.MinimumSize.Width;
-            this.minimumWidth = width;
+            this.minimumWidth = this.MinimumSize.Width;
             switch (reason)
             {
                 case RALMETIXClient.SynchronizationReason.ModelChanges:
