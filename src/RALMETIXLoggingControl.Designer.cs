@@ -24,7 +24,7 @@ namespace Zenranix.RALMETIX
 			this.logTimer = new System.Windows.Forms.Timer(this.components);
 			this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
 			this.mnuViewDetails = new System.Windows.Forms.ToolStripMenuItem();
-			this.lsToolStripMenuItem = new System.Windows.Forms.ToolStripSeparator();
+			this.mnuSeparator = new System.Windows.Forms.ToolStripSeparator();
 			this.mnuCopyDetails = new System.Windows.Forms.ToolStripMenuItem();
 			((System.ComponentModel.ISupportInitialize)(this.grdMessages)).BeginInit();
 			this.contextMenu.SuspendLayout();
@@ -99,7 +99,7 @@ namespace Zenranix.RALMETIX
 			// 
 			this.contextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 			this.mnuViewDetails,
-			this.lsToolStripMenuItem,
+			this.mnuSeparator,
 			this.mnuCopyDetails});
 			this.contextMenu.Name = "contextMenu";
 			this.contextMenu.Size = new System.Drawing.Size(234, 76);
@@ -111,10 +111,10 @@ namespace Zenranix.RALMETIX
 			this.mnuViewDetails.Text = "View details...";
 			this.mnuViewDetails.Click += new System.EventHandler(this.mnuViewDetails_Click);
 			// 
-			// lsToolStripMenuItem
+			// mnuSeparator
 			// 
-			this.lsToolStripMenuItem.Name = "lsToolStripMenuItem";
-			this.lsToolStripMenuItem.Size = new System.Drawing.Size(230, 6);
+			this.mnuSeparator.Name = "mnuSeparator";
+			this.mnuSeparator.Size = new System.Drawing.Size(230, 6);
 			// 
 			// mnuCopyDetails
 			// 
@@ -144,7 +144,7 @@ namespace Zenranix.RALMETIX
 		private System.Windows.Forms.Timer logTimer;
 		private System.Windows.Forms.ContextMenuStrip contextMenu;
 		private System.Windows.Forms.ToolStripMenuItem mnuViewDetails;
-		private System.Windows.Forms.ToolStripSeparator lsToolStripMenuItem;
+		private System.Windows.Forms.ToolStripSeparator mnuSeparator;
 		private System.Windows.Forms.ToolStripMenuItem mnuCopyDetails;
 	}
 }
